@@ -224,9 +224,11 @@ namespace Gardera.Develop.Utils
             _sa.Completed += sa_Completed;
 
             // When this returns false the attempt finished synchronously and Completed is not
-            // raised. IsBusy then stays true and the status stays "Connecting...".
+            // raised, so the finished args are handed to sa_Completed here.
             bool ok = Socket.ConnectAsync(SocketType.Stream, ProtocolType.Tcp, _sa);
             System.Console.WriteLine("ConnectAsync=" + ok);
+            if (!ok)
+                sa_Completed(this, _sa);
         }
 
         void sa_Completed(object sender, SocketAsyncEventArgs e)

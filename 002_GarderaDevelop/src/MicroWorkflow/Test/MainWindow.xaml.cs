@@ -82,6 +82,11 @@ namespace Gardera.Develop.MicroWorkflow.Test
 			MRU.MenuClick += MruMenuClick;
 
 			//
+			//	Every edit in the designer marks the project modified
+			//
+			WFC1.Modified += (s, e) => IsModified = true;
+
+			//
 			//	Loaded event handling
 			//
 			Loaded += ThisLoaded;
@@ -241,6 +246,7 @@ namespace Gardera.Develop.MicroWorkflow.Test
 						// succeeds, so a failed load keeps the previous file name.
 						ProjectFileName = selectedFileName;
 						MRU.InsertFile(ProjectFileName);
+						IsModified = false;
 					}
 					retc = true;
 				}
@@ -383,7 +389,11 @@ namespace Gardera.Develop.MicroWorkflow.Test
 
 		private void PrintExecuted(object sender, ExecutedRoutedEventArgs e)
 		{
-			MessageBox.Show("TODO");
+			var printDialog = new System.Windows.Controls.PrintDialog();
+			if (printDialog.ShowDialog() == true)
+			{
+				printDialog.PrintVisual(WFC1, Title);
+			}
 		}
 
 		#endregion
