@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Gardera.Develop.MicroWorkflow.Common;
 using Gardera.Develop.MicroWorkflow.Engine;
 using Gardera.Develop.MicroWorkflow.Library.Netduino;
