@@ -11,7 +11,7 @@ namespace Gardera.Develop
 
 		private readonly Assembly _assembly;
 
-		public AccessAssembly(Assembly assembly)
+		private AccessAssembly(Assembly assembly)
 		{
 			_assembly = assembly;
 		}

@@ -16,7 +16,7 @@ namespace Gardera.Develop.MicroWorkflow.Common
 			Document = document ?? new XDocument();
 		}
 
-		public XDocument Document { get; private set; }
+		internal XDocument Document { get; private set; }
 
 		public static XmlModelSerializer Create(Stream stream)
 		{
