@@ -19,6 +19,7 @@ namespace Gardera.Develop.Utils
         {
             InitializeComponent();
             Loaded += ThisLoaded;
+            Closing += ThisClosing;
 
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, CloseExecuted, CloseCanExecute));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, SaveExecuted, SaveCanExecute));
@@ -118,13 +119,26 @@ namespace Gardera.Develop.Utils
             // aborted attempt then completes with a non-success SocketError, which clears IsBusy.
             if (IsBusy)
             {
-                if (_sa != null)
-                    Socket.CancelConnectAsync(_sa);
+                // Read once: a completion on a pool thread may clear _sa at any moment.
+                SocketAsyncEventArgs sa = _sa;
+                if (sa != null)
+                    Socket.CancelConnectAsync(sa);
             }
             else
             {
                 this.DialogResult = false;
                 this.Close();
+            }
+        }
+
+        void ThisClosing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // Closing from the title bar while a connect is pending acts as Cancel, so a late
+            // success never closes a closed window or leaves its socket to nobody.
+            if (IsBusy)
+            {
+                e.Cancel = true;
+                CloseExecuted(this, null);
             }
         }
 
@@ -167,9 +181,8 @@ namespace Gardera.Develop.Utils
             else if (args.FieldName == "TargetPort")
             {
                 int tmp;
-                // 0 is accepted as a port, although it cannot be the target of a connection.
-                if (string.IsNullOrWhiteSpace(TargetPort) || !int.TryParse(TargetPort, out tmp) || tmp < 0 || tmp > 65535)
-                    args.ErrorMessage = "The port must be an integer value ranging from 0 to 65535.";
+                if (string.IsNullOrWhiteSpace(TargetPort) || !int.TryParse(TargetPort, out tmp) || tmp < 1 || tmp > 65535)
+                    args.ErrorMessage = "The port must be an integer value ranging from 1 to 65535.";
             }
         }
 
@@ -280,6 +293,9 @@ namespace Gardera.Develop.Utils
             // set on the dispatcher thread. This is a synchronous Invoke, so the callback waits
             // until the UI has updated.
             Dispatcher.Invoke(act, isBusy, statusText);
+
+            e.Completed -= sa_Completed;
+            e.Dispose();
         }
 
         public Socket ConnectionSocket

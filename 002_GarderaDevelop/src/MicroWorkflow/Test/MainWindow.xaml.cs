@@ -236,7 +236,7 @@ namespace Gardera.Develop.MicroWorkflow.Test
 			{
 				try
 				{
-					using (FileStream fs = new FileStream(selectedFileName, FileMode.Open))
+					using (FileStream fs = new FileStream(selectedFileName, FileMode.Open, FileAccess.Read))
 					{
 						XmlModelSerializer loader = XmlModelSerializer.Create(fs);
 						WorkflowRoot srcModel = new WorkflowRoot();
