@@ -181,7 +181,7 @@ namespace Gardera.Develop.Utils
             else if (args.FieldName == "TargetPort")
             {
                 int tmp;
-                if (string.IsNullOrWhiteSpace(TargetPort) || !int.TryParse(TargetPort, out tmp) || tmp < 1 || tmp > 65535)
+                if (string.IsNullOrWhiteSpace(TargetPort) || !int.TryParse(TargetPort, out tmp) || tmp < 1 || tmp > IPEndPoint.MaxPort)
                     args.ErrorMessage = "The port must be an integer value ranging from 1 to 65535.";
             }
         }

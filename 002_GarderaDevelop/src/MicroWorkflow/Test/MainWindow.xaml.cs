@@ -41,7 +41,6 @@ namespace Gardera.Develop.MicroWorkflow.Test
 			DependencyProperty.Register("ProjectFileName", typeof(string), typeof(MainWindow),
 			new PropertyMetadata(null, (obj, args) =>
 			{
-				MainWindow win = (MainWindow)obj;
 			}));
 
 		public bool IsModified
@@ -59,7 +58,6 @@ namespace Gardera.Develop.MicroWorkflow.Test
 			DependencyProperty.Register("IsModified", typeof(bool), typeof(MainWindow),
 			new PropertyMetadata(false, (obj, args) =>
 			{
-				MainWindow win = (MainWindow)obj;
 			}));
 
 		#endregion
@@ -143,7 +141,7 @@ namespace Gardera.Develop.MicroWorkflow.Test
 		}
 		#endregion
 
-		#region  Winow Closing Event Handlers
+		#region  Window Closing Event Handlers
 
 		/// <summary>
 		/// Closing is cancelled whenever CheckForProjectModified returns false.
@@ -419,7 +417,7 @@ namespace Gardera.Develop.MicroWorkflow.Test
 		}
 		#endregion
 
-		#region [Simulated] Run Workflow algorythm
+		#region [Simulated] Run Workflow algorithm
 
 		private void MenuSimRunClick(object sender, RoutedEventArgs e)
 		{
@@ -433,15 +431,15 @@ namespace Gardera.Develop.MicroWorkflow.Test
 				dc.OnboardLed = new OutputPort();
 				// Every output, input and analog slot in these ranges is filled before the session
 				// is created.
-				for (int i = 0; i < 8; i++)
+				for (int i = 0; i < dc.OutputPorts.Length; i++)
 				{
 					dc.OutputPorts[i] = new OutputPort();
 				}
-				for (int i = 0; i < 6; i++)
+				for (int i = 0; i < dc.InputPorts.Length; i++)
 				{
 					dc.InputPorts[i] = new InputPort();
 				}
-				for (int i = 0; i < 6; i++)
+				for (int i = 0; i < dc.AnalogPorts.Length; i++)
 				{
 					dc.AnalogPorts[i] = new AnalogInput();
 				}
@@ -487,7 +485,7 @@ namespace Gardera.Develop.MicroWorkflow.Test
 
 		#endregion
 
-		#region  Upload to Netduihno
+		#region  Upload to Netduino
 
 		private void MenuDevUploadClick(object sender, RoutedEventArgs e)
 		{
